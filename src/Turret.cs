@@ -23,7 +23,7 @@ public class Turret : MonoBehaviour
         head = transform.Find("Head").transform;
         if (isLaserTurret)
         {
-            laser=Instantiate(laserPrefab);
+            laser=Instantiate(laserPrefab, transform);
             laser.SetPositions(new Vector3[] {transform.position,transform.position });
         }
     }

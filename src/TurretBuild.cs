@@ -58,8 +58,6 @@ public class TurretBuild : MonoBehaviour
             if(Physics.Raycast(ray,out hitInfo,1000f,LayerMask.GetMask("MapCube")))
             {
                 MapCube mapCube = hitInfo.collider.gameObject.GetComponent<MapCube>();
-                // Remembered so upgrade and destroy buttons act on the last clicked tile.
-                currentCube = mapCube;
 
                 // Empty tile builds the selected turret; an occupied tile toggles the turret menu
                 // instead.
@@ -78,6 +76,8 @@ public class TurretBuild : MonoBehaviour
                 }
                 else if(mapCube.turret!=null)
                 {
+                    // Remembered so upgrade and destroy buttons act on the turret shown.
+                    currentCube = mapCube;
                     // Menu is placed 5 units above the turret; upgrade is disabled when already
                     // upgraded.
                     ShowTurretUI(mapCube.turret.transform.position + new Vector3(0, 5, 0), mapCube.isUpdate);

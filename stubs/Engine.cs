@@ -1,4 +1,4 @@
-// A plain stand-in for the Unity engine, made so the game's scripts can run here: objects and the loop.
+// A plain stand-in for the Unity engine: objects and the loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,9 +17,11 @@ public class Object
 
     public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) => (GameObject)Clone(original, original, position, rotation);
 
-    public static T Instantiate<T>(T original) where T : Component
+    public static T Instantiate<T>(T original, Transform parent) where T : Component
     {
-        return (T)Clone(original, original.gameObject, original.transform.position, original.transform.rotation);
+        var clone = (T)Clone(original, original.gameObject, parent.position + original.transform.position, original.transform.rotation);
+        clone.transform.SetParent(parent);
+        return clone;
     }
 
     public static T[] FindObjectsOfType<T>() => PlayerLoop.Active().SelectMany(obj => obj.components.Prepend<Object>(obj)).OfType<T>().ToArray();

@@ -1,4 +1,4 @@
-// A plain stand-in for the Unity engine, made so the game's scripts can run here: maths, physics, input.
+// A plain stand-in for the Unity engine: maths, physics, input.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// A plain stand-in for the Unity engine, made so the game's scripts can run here: UI and scenes.
+// A plain stand-in for the Unity engine: UI and scenes.
 using System;
 using System.Collections.Generic;
 

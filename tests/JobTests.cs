@@ -56,11 +56,14 @@ public class JobTests
         Assert.Contains("TurretMenu (-4, 5, 0)\n", Play("press Standard", "click -4 0", "click -4 0"));
         Assert.Contains("TurretMenu (-4, 5, 0) hidden", Host.Run("click -4 0"));
         Host.Run("click -4 0");
+        Host.Run("click 0 0");
         Assert.Contains("StandardTurretUp(Clone) (-4, 0, 0)", Host.Run("press Upgrade"));
         Assert.Contains("Upgrade (-4, 5, 0) greyed", Host.Run("click -4 0"));
-        Assert.Contains("\"￥550\"", Host.Run("press Destroy"));
+        Assert.Contains("\"￥300\"", Host.Run("press Destroy"));
         Assert.Contains("StandardTurret(Clone) (-4, 0, 0)", Host.Run("click -4 0"));
-        Assert.Contains("TurretMenu (0, 5, 0) hidden", Play("press Laser", "click 0 0", "click 0 0", "press Cancel"));
+        var screen = Play("press Laser", "click 0 0", "click 0 0", "press Cancel", "click 0 0", "press Destroy");
+        Assert.Contains("TurretMenu (0, 5, 0) hidden", screen);
+        Assert.DoesNotContain("LaserBeam(", screen);
     }
 
     [Fact]
