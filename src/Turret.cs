@@ -19,8 +19,8 @@ public class Turret : MonoBehaviour
     void Start()
     {
         attackTimer = 0f;
-        firePos = transform.Find("Head/BulletPos").transform;
-        head = transform.Find("Head").transform;
+        firePos = transform.Find("Head/BulletPos");
+        head = transform.Find("Head");
         if (isLaserTurret)
         {
             laser=Instantiate(laserPrefab, transform);
